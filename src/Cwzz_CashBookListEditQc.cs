@@ -1,0 +1,70 @@
+namespace ZENLEREX.Client.Cwzz
+{
+    using System;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.Windows.Forms;
+    using ZENLEREX.Win.Frm;
+    using ZENLEREX.Win.Common;
+    using ZENLEREX.Win.UserControl.InputText;
+
+    /// <summary>
+    /// Dialog for entering cash book list filter criteria; the input control layout is looked up by
+    /// the InputControlsStylesCode set in InitializeComponent.
+    /// </summary>
+    public class Cwzz_CashBookListEditQc : FrmQueryConditionInput
+    {
+        private Container components = null;
+
+        public Cwzz_CashBookListEditQc()
+        {
+            this.InitializeComponent();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (this.components != null))
+            {
+                this.components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.OkButton.Name = "OkButton";
+            this.OkButton.Click += new System.EventHandler(this.OkButton_Click);
+            this.DefaultButton.Name = "DefaultButton";
+            this.DefaultButton.Click += new System.EventHandler(this.DefaultButton_Click);
+            this.AutoScaleBaseSize = new System.Drawing.Size(6, 14);
+            base.ClientSize = new Size(0x15a, 0xe5);
+            base.InputControlsStylesCode = "Cwzz_CashBookListEditQc";
+            base.Name = "Cwzz_CashBookListEditQc";
+            base.StateExplain = false;
+            this.Text = "查询条件";
+        }
+
+        private void OkButton_Click(object sender, EventArgs e)
+        {
+            // The dialog closes only when the query condition string is built; on false it stays
+            // open so the user can correct the inputs.
+            if (base.CreateQueryConditionString())
+            {
+                base.Close();
+            }
+        }
+
+        /// <summary>
+        /// Not subscribed in InitializeComponent, so it runs only if wired elsewhere.
+        /// </summary>
+        private void CancelOperationButton_Click(object sender, EventArgs e)
+        {
+            base.Close();
+        }
+
+        private void DefaultButton_Click(object sender, EventArgs e)
+        {
+            base.InputControlResume();
+        }
+    }
+}
