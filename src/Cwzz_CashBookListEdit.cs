@@ -3,6 +3,7 @@ namespace ZENLEREX.Client.Cwzz
     using ZENLEREX.Win.Common;
     using ZENLEREX.Win.Frm;
     using ZENLEREX.Win.UserControl;
+    using ZENLEREX.Win.UserControl.InputText;
     using System;
     using System.ComponentModel;
     using System.Data;

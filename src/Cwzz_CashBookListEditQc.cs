@@ -34,6 +34,8 @@ namespace ZENLEREX.Client.Cwzz
         {
             this.OkButton.Name = "OkButton";
             this.OkButton.Click += new System.EventHandler(this.OkButton_Click);
+            this.CancelOperationButton.Name = "CancelOperationButton";
+            this.CancelOperationButton.Click += new System.EventHandler(this.CancelOperationButton_Click);
             this.DefaultButton.Name = "DefaultButton";
             this.DefaultButton.Click += new System.EventHandler(this.DefaultButton_Click);
             this.AutoScaleBaseSize = new System.Drawing.Size(6, 14);
@@ -55,7 +57,7 @@ namespace ZENLEREX.Client.Cwzz
         }
 
         /// <summary>
-        /// Not subscribed in InitializeComponent, so it runs only if wired elsewhere.
+        /// Closes the dialog without a query condition, so the form keeps what it had.
         /// </summary>
         private void CancelOperationButton_Click(object sender, EventArgs e)
         {

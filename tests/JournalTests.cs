@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using ZENLEREX.Client.Cwzz;
+using ZENLEREX.Win.Common;
+using ZENLEREX.Win.UserControl;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The jobs run through the journal form as Program starts it, on a copy of the server's data file.
+/// Modal windows are answered from a timer, as a user would answer them.
+/// </summary>
+public class JournalTests : IDisposable
+{
+    private readonly string dataFile = Path.GetTempFileName();
+    private readonly List<string> messages = new List<string>();
+    private readonly System.Windows.Forms.Timer watchdog = new System.Windows.Forms.Timer { Interval = 20000 };
+    private bool stuck;
+    private Cwzz_CashBookListEdit form;
+
+    /// <summary>A modal window still open after 20 seconds is closed, and fails the test.</summary>
+    public JournalTests()
+    {
+        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CashBook.xml"), this.dataFile, true);
+        this.watchdog.Tick += (sender, e) =>
+        {
+            this.stuck = true;
+            foreach (Form window in Application.OpenForms.Cast<Form>().Where(w => w.Modal).ToArray())
+            {
+                window.Close();
+            }
+        };
+        this.watchdog.Start();
+    }
+
+    public void Dispose()
+    {
+        this.watchdog.Dispose();
+        this.form?.Dispose();
+        File.Delete(this.dataFile);
+        Assert.False(this.stuck, "a window stayed open");
+    }
+
+    private GridInput Grid => (GridInput)CommonFunction.FindControl(this.form, "gridInputAddRow");
+
+    private string Text(Control parent, string name) => CommonFunction.FindControl(parent, name).Text;
+
+    /// <summary>Runs the message loop until the condition holds.</summary>
+    private static void Pump(Func<bool> condition)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(watch.ElapsedMilliseconds < 15000, "timed out");
+            Application.DoEvents();
+            Thread.Sleep(10);
+        }
+    }
+
+    /// <summary>Once a window of type T shows, act answers it.</summary>
+    private static void Answer<T>(Action<T> act) where T : Form
+    {
+        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+        timer.Tick += (sender, e) =>
+        {
+            T window = Application.OpenForms.OfType<T>().FirstOrDefault(w => w.Visible);
+            if (window != null)
+            {
+                timer.Dispose();
+                act(window);
+            }
+        };
+        timer.Start();
+    }
+
+    /// <summary>Answers the next message with that button, and keeps its text.</summary>
+    private void AnswerMessage(DialogResult button = DialogResult.OK)
+    {
+        Answer<MessageWindow>(m =>
+        {
+            this.messages.Add(m.Controls.OfType<Label>().Single().Text);
+            m.Controls.OfType<Button>().Single(b => b.DialogResult == button).PerformClick();
+        });
+    }
+
+    /// <summary>Fills the query dialog's inputs ("Name=Value") and presses one of its buttons.</summary>
+    private static void AnswerQuery(string button, params string[] inputs)
+    {
+        Answer<Cwzz_CashBookListEditQc>(qc =>
+        {
+            foreach (string input in inputs)
+            {
+                CommonFunction.FindControl(qc, input.Split('=')[0]).Text = input.Split('=')[1];
+            }
+            ((Button)CommonFunction.FindControl(qc, button)).PerformClick();
+        });
+    }
+
+    private static bool NoDialog => Application.OpenForms.Count == 1;
+
+    /// <summary>Starts the program's form; its first activation opens the query, answered for that cashier.</summary>
+    private void Open(string cashier, string name)
+    {
+        AnswerQuery("OkButton", "CashierCode=" + cashier, "CashierName=" + name, "KjYearPeriod=2026-12");
+        this.form = Program.Start(this.dataFile);
+        this.form.Show();
+        Pump(() => (this.Text(this.form, "KjYearPeriod") != "") && NoDialog);
+    }
+
+    private void Click(string button)
+    {
+        ToolBarButton toolBarButton = this.form.toolBarBase.Buttons.Cast<ToolBarButton>().Single(b => b.Text == button);
+        typeof(ToolBar).GetMethod("OnButtonClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(this.form.toolBarBase, new object[] { new ToolBarButtonClickEventArgs(toolBarButton) });
+    }
+
+    private string[] Row(int row) => new[] { "BillDate", "Summary", "FMoneyDR", "FMoneyCR" }.Select(c => (string)this.Grid[row, c]).ToArray();
+
+    [Fact]
+    public void StartOpensQueryThatFillsHeaderRowsAndBalances()
+    {
+        this.Open("001", "张三");
+        // CashBook.xml: cashier 001 opens 2026 with 5000; period 11 adds 2000 - 350.50, period 12 adds 1200 - 800 - 60.
+        Assert.False(this.Grid.AllowEditing);
+        Assert.Equal(new[] { "2026-12-02", "收到零售货款", "1200.00", null }, this.Row(1));
+        Assert.Equal(new[] { "2026-12-08", "报销差旅费", null, "800.00" }, this.Row(2));
+        Assert.Equal(new[] { "2026-12-10", "支付快递费", null, "60.00" }, this.Row(3));
+        Assert.Equal(new string[4], this.Row(4));
+        Assert.Equal(new[] { "001", "张三", "2026", "12", "2026-12", Environment.UserName, "001 张三", "6,649.50", "6,989.50" }, new[] { "CashierCode", "CashierName", "KjYear", "Period", "KjYearPeriod", "MakerCode", "lblCashierCodeName", "BalanceStart", "BalanceEnd" }.Select(n => this.Text(this.form, n)));
+    }
+
+    [Fact]
+    public void QueryDialogRefusesEmptyRequiredInputResumesDefaultsAndCancelKeepsTheForm()
+    {
+        this.Open("001", "张三");
+        bool checkedDialog = false;
+        Answer<Cwzz_CashBookListEditQc>(qc =>
+        {
+            this.AnswerMessage();
+            CommonFunction.FindControl(qc, "CashierCode").Text = "002";
+            CommonFunction.FindControl(qc, "KjYearPeriod").Text = "";
+            ((Button)CommonFunction.FindControl(qc, "OkButton")).PerformClick();
+            Pump(() => this.messages.Count == 1);
+            Assert.True(qc.Visible);
+            ((Button)CommonFunction.FindControl(qc, "DefaultButton")).PerformClick();
+            Assert.Equal(new[] { "", "2026-12" }, new[] { this.Text(qc, "CashierCode"), this.Text(qc, "KjYearPeriod") });
+            checkedDialog = true;
+            ((Button)CommonFunction.FindControl(qc, "CancelOperationButton")).PerformClick();
+        });
+        this.Click("查询");
+        Assert.True(checkedDialog);
+        Assert.Equal(new[] { "会计期间不能为空！" }, this.messages);
+        // Closing the dialog keeps the form as it was, too.
+        Answer<Cwzz_CashBookListEditQc>(qc => qc.Close());
+        this.Click("查询");
+        Assert.Equal("001 张三", this.Text(this.form, "lblCashierCodeName"));
+        Assert.Equal("2026-12-02", this.Grid[1, "BillDate"]);
+    }
+
+    [Fact]
+    public void CashierWithoutOpeningBalanceGetsRowsAndMessage()
+    {
+        this.AnswerMessage();
+        this.Open("002", "李四");
+        Pump(() => this.messages.Count == 1);
+        Assert.Equal(new[] { "该用户期初没有设置！" }, this.messages);
+        Assert.Equal(new[] { "2026-12-03", "收到押金", "300.00", null }, this.Row(1));
+    }
+}
