@@ -474,6 +474,7 @@ namespace ZENLEREX.Client.Cwzz
             this.gridInputAddRow.BeforeEdit += new C1.Win.C1FlexGrid.RowColEventHandler(this.gridInputAddRow_BeforeEdit);
             this.gridInputAddRow.RowEditChange += new ZENLEREX.Win.UserControl.GridInput.RowChangeEventHandler(this.gridInputAddRow_RowEditChange);
             this.gridInputAddRow.CellEditChange += new ZENLEREX.Win.UserControl.GridInput.RowChangeEventHandler(this.gridInputAddRow_CellEditChange);
+            this.gridInputAddRow.BeforeInsertRow += new ZENLEREX.Win.UserControl.GridInput.RowChangeEventHandler(this.Cwzz_CashBookListEdit_InputGridBeforeInsertRow);
             // 
             // Cwzz_CashBookListEdit
             // 

@@ -55,6 +55,30 @@ namespace ZENLEREX.WebService
                     case "Cwzz_CashBookListEdit_QueryAll":
                         this.QueryAll(Conditions(dstin), dstout);
                         break;
+                    case "Cwzz_CashBookListEdit_ValiDate":
+                        ValiDate(Conditions(dstin));
+                        break;
+                    case "Cwzz_CashBookListEdit_EditQuery":
+                        this.Record(Conditions(dstin)["CashBookID"]);
+                        break;
+                    case "Cwzz_CashBookListEdit_Insert":
+                        DataRow record = this.book.NewRow();
+                        record["CashBookID"] = this.book.Rows.Cast<DataRow>().Select(r => (int)r["CashBookID"]).DefaultIfEmpty().Max() + 1;
+                        Store(dstin.Tables["BaseSetDataTable"].Rows[0], record);
+                        this.book.Rows.Add(record);
+                        this.Save();
+                        dstout.Tables.Add("CurrentID").Columns.Add("Value");
+                        dstout.Tables["CurrentID"].Rows.Add(record["CashBookID"]);
+                        break;
+                    case "Cwzz_CashBookListEdit_Delete":
+                        this.book.Rows.Remove(this.Record(Conditions(dstin)["CashBookID"]));
+                        this.Save();
+                        break;
+                    case "Cwzz_CashBookListEdit_Update":
+                        DataRow row = dstin.Tables["BaseSetDataTable"].Rows[0];
+                        Store(row, this.Record(row["CashBookID"].ToString()));
+                        this.Save();
+                        break;
                     default:
                         throw new ArgumentException("服务端没有操作" + objectCode + "！");
                 }
@@ -66,6 +90,57 @@ namespace ZENLEREX.WebService
                 exception.Columns.Add("Message");
                 exception.Rows.Add(ex.Message);
                 return false;
+            }
+        }
+
+        private void Save()
+        {
+            this.data.WriteXml(this.dataFile);
+        }
+
+        /// <summary>The stored record of that ID; a failure when there is none.</summary>
+        private DataRow Record(string id)
+        {
+            DataRow record = this.book.Rows.Cast<DataRow>().FirstOrDefault(r => r["CashBookID"].ToString() == id);
+            if (record == null)
+            {
+                throw new ArgumentException("记录" + id + "已不存在！");
+            }
+            return record;
+        }
+
+        /// <summary>Copies a journal row from the client into a record; the amounts must be numbers, empty is 0.</summary>
+        private static void Store(DataRow row, DataRow record)
+        {
+            DateTime date = DateTime.Parse(row["BillDate"].ToString(), CultureInfo.InvariantCulture);
+            decimal debit = Number(row["FMoneyDR"].ToString());
+            decimal credit = Number(row["FMoneyCR"].ToString());
+            foreach (string name in new string[] { "CashierCode", "KjYear", "Period", "DeptCode", "Summary" })
+            {
+                record[name] = row[name];
+            }
+            record["BillDate"] = date.ToString("yyyy-MM-dd");
+            record["FMoneyDR"] = debit;
+            record["FMoneyCR"] = credit;
+        }
+
+        private static decimal Number(string text)
+        {
+            decimal amount = 0;
+            if ((text.Trim() != "") && !decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out amount))
+            {
+                throw new ArgumentException("金额" + text + "不是数字！");
+            }
+            return amount;
+        }
+
+        /// <summary>BillDate must be a date in that year and period.</summary>
+        private static void ValiDate(Dictionary<string, string> condition)
+        {
+            DateTime date;
+            if (!DateTime.TryParse(condition["BillDate"], CultureInfo.InvariantCulture, DateTimeStyles.None, out date) || (date.Year.ToString() != condition["KjYear"]) || (date.Month.ToString() != condition["Period"]))
+            {
+                throw new ArgumentException("日期" + condition["BillDate"] + "不在" + condition["KjYear"] + "年" + condition["Period"] + "期内！");
             }
         }
 

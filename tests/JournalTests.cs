@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -119,6 +120,25 @@ public class JournalTests : IDisposable
         typeof(ToolBar).GetMethod("OnButtonClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(this.form.toolBarBase, new object[] { new ToolBarButtonClickEventArgs(toolBarButton) });
     }
 
+    /// <summary>Types text into a cell as a user does: the cursor goes to the cell, which is edited.</summary>
+    private bool Type(int row, string column, string text)
+    {
+        this.Grid.CurrentCell = ((DataGridView)this.Grid).Rows[row - 1].Cells[column];
+        if (!this.Grid.BeginEdit(true))
+        {
+            return false;
+        }
+        this.Grid.EditingControl.Text = text;
+        return this.Grid.EndEdit();
+    }
+
+    private void PressDown()
+    {
+        this.Grid.Focus();
+        SendKeys.SendWait("{DOWN}");
+        Application.DoEvents();
+    }
+
     private string[] Row(int row) => new[] { "BillDate", "Summary", "FMoneyDR", "FMoneyCR" }.Select(c => (string)this.Grid[row, c]).ToArray();
 
     [Fact]
@@ -160,6 +180,99 @@ public class JournalTests : IDisposable
         this.Click("查询");
         Assert.Equal("001 张三", this.Text(this.form, "lblCashierCodeName"));
         Assert.Equal("2026-12-02", this.Grid[1, "BillDate"]);
+    }
+
+    [Fact]
+    public void EditButtonMakesTheGridEditable()
+    {
+        this.Open("001", "张三");
+        this.Grid.Row = 8;
+        this.PressDown();
+        Assert.False(this.Type(4, "Summary", "x"));
+        Assert.Equal(9, this.Grid.Rows.Count);
+        this.Click("编辑");
+        this.Grid.Row = 8;
+        this.PressDown();
+        Assert.True(this.Type(4, "Summary", "x"));
+        Assert.Equal(10, this.Grid.Rows.Count);
+    }
+
+    [Fact]
+    public void NewLinesAreSavedWhenLeftAndComeBackOnTheNextQuery()
+    {
+        this.Open("001", "张三");
+        this.Click("编辑");
+        this.Type(4, "BillDate", "2026-12-15");
+        this.Type(4, "Summary", "收到还款");
+        this.Type(4, "FMoneyDR", "100");
+        this.Type(4, "FMoneyCR", "30");
+        Assert.Null(this.Grid[4, "FMoneyDR"]);
+        this.Type(5, "BillDate", "2026-12-16");
+        Assert.Equal("7", this.Grid[4, "CashBookID"]);
+        this.Type(5, "FMoneyDR", "20");
+        Assert.Null(this.Grid[5, "FMoneyCR"]);
+        this.Grid.Row = 6;
+        AnswerQuery("OkButton", "CashierCode=001", "KjYearPeriod=2026-12");
+        this.Click("查询");
+        Assert.Equal(new[] { "2026-12-15", "收到还款", null, "30.00" }, this.Row(4));
+        Assert.Equal(new[] { "2026-12-16", null, "20.00", null }, this.Row(5));
+        Assert.Contains("收到还款", File.ReadAllText(this.dataFile));
+    }
+
+    [Fact]
+    public void NewLineOutsideThePeriodOrWithoutAmountsStays()
+    {
+        this.Open("001", "张三");
+        this.Click("编辑");
+        this.Type(4, "BillDate", "2026-11-30");
+        this.Type(4, "FMoneyDR", "100");
+        this.AnswerMessage();
+        this.Grid.Row = 5;
+        this.Type(4, "BillDate", "2026-12-15");
+        this.Type(4, "FMoneyDR", "");
+        this.AnswerMessage();
+        this.Grid.Row = 5;
+        this.Type(4, "FMoneyDR", "0");
+        this.AnswerMessage();
+        this.Grid.Row = 5;
+        Assert.Equal(new[] { "日期2026-11-30不在2026年12期内！", "第(4)行借贷方不能同时没有数据！", "第(4)行借贷方不能同时没有数据！" }, this.messages);
+        Assert.Equal(4, this.Grid.Row);
+        Assert.Null(this.Grid[4, "CashBookID"]);
+    }
+
+    [Fact]
+    public void StoredLineIsAskedBeforeTheEditAndUpdatedWhenLeft()
+    {
+        this.Open("001", "张三");
+        this.Click("编辑");
+        this.Type(1, "Summary", "收到批发货款");
+        this.Grid.Row = 2;
+        Assert.Contains("收到批发货款", File.ReadAllText(this.dataFile));
+        // A failed update reloads the grid, then shows the server's message.
+        this.Type(2, "FMoneyCR", "abc");
+        this.AnswerMessage();
+        this.Grid.Row = 3;
+        Assert.Equal(new[] { "金额abc不是数字！" }, this.messages);
+        Assert.Equal("800.00", this.Grid[2, "FMoneyCR"]);
+        // A record gone from the server can't be edited.
+        DataSet delete = new AccessDataSet().CreatInDataSet("Cwzz_CashBookListEdit_Delete");
+        delete.Tables.Add("QueryCondition").Columns.Add("Name");
+        delete.Tables[1].Columns.Add("Value");
+        delete.Tables[1].Rows.Add("CashBookID", "5");
+        DataSet result = null;
+        Assert.True(StaticVariable.sZENLEREXWebService.Execute(delete, ref result));
+        Assert.False(this.Type(3, "Summary", "x"));
+    }
+
+    [Fact]
+    public void ExitSavesTheRowBeingEditedAndCloses()
+    {
+        this.Open("001", "张三");
+        this.Click("编辑");
+        this.Type(3, "FMoneyCR", "65");
+        this.Click("退出");
+        Assert.False(this.form.Visible);
+        Assert.Contains("FMoneyCR=\"65\"", File.ReadAllText(this.dataFile));
     }
 
     [Fact]
