@@ -139,6 +139,18 @@ public class JournalTests : IDisposable
         Application.DoEvents();
     }
 
+    /// <summary>Another user's call to the server.</summary>
+    private void Execute(string objectCode, string name, string value)
+    {
+        DataSet dstin = new AccessDataSet().CreatInDataSet(objectCode);
+        DataTable condition = dstin.Tables.Add("QueryCondition");
+        condition.Columns.Add("Name");
+        condition.Columns.Add("Value");
+        condition.Rows.Add(name, value);
+        DataSet dstout = null;
+        Assert.True(StaticVariable.sZENLEREXWebService.Execute(dstin, ref dstout));
+    }
+
     private string[] Row(int row) => new[] { "BillDate", "Summary", "FMoneyDR", "FMoneyCR" }.Select(c => (string)this.Grid[row, c]).ToArray();
 
     [Fact]
@@ -255,12 +267,7 @@ public class JournalTests : IDisposable
         Assert.Equal(new[] { "金额abc不是数字！" }, this.messages);
         Assert.Equal("800.00", this.Grid[2, "FMoneyCR"]);
         // A record gone from the server can't be edited.
-        DataSet delete = new AccessDataSet().CreatInDataSet("Cwzz_CashBookListEdit_Delete");
-        delete.Tables.Add("QueryCondition").Columns.Add("Name");
-        delete.Tables[1].Columns.Add("Value");
-        delete.Tables[1].Rows.Add("CashBookID", "5");
-        DataSet result = null;
-        Assert.True(StaticVariable.sZENLEREXWebService.Execute(delete, ref result));
+        this.Execute("Cwzz_CashBookListEdit_Delete", "CashBookID", "5");
         Assert.False(this.Type(3, "Summary", "x"));
     }
 
@@ -273,6 +280,68 @@ public class JournalTests : IDisposable
         this.Click("退出");
         Assert.False(this.form.Visible);
         Assert.Contains("FMoneyCR=\"65\"", File.ReadAllText(this.dataFile));
+    }
+
+    [Fact]
+    public void InsertPutsABlankRowAboveAStoredRowOnlyInEditMode()
+    {
+        this.Open("001", "张三");
+        this.AnswerMessage();
+        this.Click("插行");
+        this.Click("编辑");
+        this.Grid.Row = 2;
+        this.Click("插行");
+        Assert.Equal(new string[4], this.Row(2));
+        Assert.Equal("报销差旅费", this.Grid[3, "Summary"]);
+        this.Type(2, "BillDate", "2026-12-05");
+        this.Type(2, "FMoneyDR", "10");
+        this.Grid.Row = 1;
+        Assert.Equal("7", this.Grid[2, "CashBookID"]);
+        this.Grid.Row = 6;
+        this.Click("插行");
+        Assert.Equal(10, this.Grid.Rows.Count);
+        Assert.Equal(new[] { "非编辑状态,不能执行插行！" }, this.messages);
+    }
+
+    [Fact]
+    public void DeleteAsksThenDeletesTheRecordAndAnUnsavedRowAtOnce()
+    {
+        this.Open("001", "张三");
+        this.AnswerMessage();
+        this.Click("删行");
+        this.Click("编辑");
+        this.Grid.Row = 3;
+        this.AnswerMessage(DialogResult.No);
+        this.Click("删行");
+        Assert.Equal("支付快递费", this.Grid[3, "Summary"]);
+        this.AnswerMessage(DialogResult.Yes);
+        this.Click("删行");
+        Assert.Equal(8, this.Grid.Rows.Count);
+        Assert.DoesNotContain("支付快递费", File.ReadAllText(this.dataFile));
+        // The server refuses a record that is gone: the row stays.
+        this.Grid.Row = 2;
+        this.Execute("Cwzz_CashBookListEdit_Delete", "CashBookID", "4");
+        this.AnswerMessage(DialogResult.Yes);
+        this.AnswerMessage();
+        this.Click("删行");
+        Assert.Equal("报销差旅费", this.Grid[2, "Summary"]);
+        this.Type(3, "Summary", "未保存");
+        this.Click("删行");
+        Assert.Equal(7, this.Grid.Rows.Count);
+        Assert.Equal(new[] { "非编辑状态,不能执行删行！", "请确认是否删除当前记录！", "请确认是否删除当前记录！", "请确认是否删除当前记录！", "记录4已不存在！" }, this.messages);
+    }
+
+    [Fact]
+    public void BalanceReloadsRowsAndBalances()
+    {
+        this.Open("001", "张三");
+        this.Click("编辑");
+        this.Type(4, "BillDate", "2026-12-15");
+        this.Type(4, "FMoneyDR", "10");
+        this.Grid.Row = 5;
+        this.Click("余额");
+        Assert.Equal("6,999.50", this.Text(this.form, "BalanceEnd"));
+        Assert.Equal("2026-12-15", this.Grid[4, "BillDate"]);
     }
 
     [Fact]
