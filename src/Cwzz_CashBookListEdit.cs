@@ -515,7 +515,7 @@ namespace ZENLEREX.Client.Cwzz
 
         private void PrintButtonOperation()
         {
-            Control NewControl = CommonFunction.FindControl(this, "网格名称");
+            Control NewControl = CommonFunction.FindControl(this, "gridInputAddRow");
             base.PrintOperation(this.InputControlsStylesCode, NewControl);
         }
 
@@ -526,7 +526,7 @@ namespace ZENLEREX.Client.Cwzz
 
         private void PrintViewButtonOperation()
         {
-            Control NewControl = CommonFunction.FindControl(this, "网格名称");
+            Control NewControl = CommonFunction.FindControl(this, "gridInputAddRow");
             base.PrintViewOperation(this.InputControlsStylesCode, NewControl);
         }
 

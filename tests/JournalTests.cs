@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -21,7 +22,7 @@ public class JournalTests : IDisposable
 {
     private readonly string dataFile = Path.GetTempFileName();
     private readonly List<string> messages = new List<string>();
-    private readonly System.Windows.Forms.Timer watchdog = new System.Windows.Forms.Timer { Interval = 20000 };
+    private readonly List<System.Windows.Forms.Timer> timers = new List<System.Windows.Forms.Timer>();
     private bool stuck;
     private Cwzz_CashBookListEdit form;
 
@@ -29,7 +30,8 @@ public class JournalTests : IDisposable
     public JournalTests()
     {
         File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CashBook.xml"), this.dataFile, true);
-        this.watchdog.Tick += (sender, e) =>
+        this.timers.Add(new System.Windows.Forms.Timer { Interval = 20000 });
+        this.timers[0].Tick += (sender, e) =>
         {
             this.stuck = true;
             foreach (Form window in Application.OpenForms.Cast<Form>().Where(w => w.Modal).ToArray())
@@ -37,13 +39,16 @@ public class JournalTests : IDisposable
                 window.Close();
             }
         };
-        this.watchdog.Start();
+        this.timers[0].Start();
     }
 
     public void Dispose()
     {
-        this.watchdog.Dispose();
-        this.form?.Dispose();
+        this.timers.ForEach(t => t.Dispose());
+        foreach (Form window in Application.OpenForms.Cast<Form>().Append(this.form).ToArray())
+        {
+            window?.Dispose();
+        }
         File.Delete(this.dataFile);
         Assert.False(this.stuck, "a window stayed open");
     }
@@ -65,12 +70,13 @@ public class JournalTests : IDisposable
     }
 
     /// <summary>Once a window of type T shows, act answers it.</summary>
-    private static void Answer<T>(Action<T> act) where T : Form
+    private void Answer<T>(Action<T> act) where T : Form
     {
         System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+        this.timers.Add(timer);
         timer.Tick += (sender, e) =>
         {
-            T window = Application.OpenForms.OfType<T>().FirstOrDefault(w => w.Visible);
+            T window = Application.OpenForms.OfType<T>().LastOrDefault(w => w.Visible);
             if (window != null)
             {
                 timer.Dispose();
@@ -91,7 +97,7 @@ public class JournalTests : IDisposable
     }
 
     /// <summary>Fills the query dialog's inputs ("Name=Value") and presses one of its buttons.</summary>
-    private static void AnswerQuery(string button, params string[] inputs)
+    private void AnswerQuery(string button, params string[] inputs)
     {
         Answer<Cwzz_CashBookListEditQc>(qc =>
         {
@@ -150,6 +156,8 @@ public class JournalTests : IDisposable
         DataSet dstout = null;
         Assert.True(StaticVariable.sZENLEREXWebService.Execute(dstin, ref dstout));
     }
+
+    private static IEnumerable<Control> Descendants(Control parent) => parent.Controls.Cast<Control>().SelectMany(Descendants).Prepend(parent);
 
     private string[] Row(int row) => new[] { "BillDate", "Summary", "FMoneyDR", "FMoneyCR" }.Select(c => (string)this.Grid[row, c]).ToArray();
 
@@ -342,6 +350,67 @@ public class JournalTests : IDisposable
         this.Click("余额");
         Assert.Equal("6,999.50", this.Text(this.form, "BalanceEnd"));
         Assert.Equal("2026-12-15", this.Grid[4, "BillDate"]);
+    }
+
+    [Fact]
+    public void PrintLeavesThePagesAsPdfOnTheDefaultPrinter()
+    {
+        string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+        DateTime start = DateTime.Now.AddSeconds(-1);
+        this.Open("001", "张三");
+        this.Click("打印");
+        string text = "";
+        Pump(() =>
+        {
+            string pdf = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start) : null;
+            if (pdf != null)
+            {
+                text = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }).StandardOutput.ReadToEnd();
+            }
+            return text != "";
+        });
+        Assert.Contains("录入现金日记帐", text);
+        Assert.Contains("期末余额：6,989.50", text);
+        Assert.Contains("支付快递费", text);
+    }
+
+    [Fact]
+    public void PrintSetupIsUsedByThePreviewOfAllPages()
+    {
+        this.Open("001", "张三");
+        Answer<Form>(setup =>
+        {
+            Control[] all = Descendants(setup).ToArray();
+            ((RadioButton)all.Single(c => c.Text == "L&andscape")).Checked = true;
+            ((Button)all.Single(c => c.Text == "OK")).PerformClick();
+        });
+        this.Click("设置");
+        this.Grid.Rows.Count = 60;
+        PreviewPageInfo[] pages = null;
+        bool landscape = false;
+        Answer<PrintPreviewDialog>(preview =>
+        {
+            landscape = preview.Document.DefaultPageSettings.Landscape;
+            PreviewPrintController controller = new PreviewPrintController();
+            preview.Document.PrintController = controller;
+            preview.Document.Print();
+            pages = controller.GetPreviewPageInfo();
+            preview.Close();
+        });
+        this.Click("预览");
+        Assert.True(pages.Length > 1);
+        Assert.True(landscape);
+    }
+
+    [Fact]
+    public void F1ShowsTheFormsHelp()
+    {
+        this.Open("001", "张三");
+        this.AnswerMessage();
+        this.Grid.Focus();
+        Process.Start("xdotool", "key F1").WaitForExit();
+        Pump(() => this.messages.Count == 1);
+        Assert.Contains("编辑：修改或新增记录", this.messages[0]);
     }
 
     [Fact]
