@@ -534,6 +534,7 @@ namespace ZENLEREX.Client.Cwzz
         {
             Cwzz_CashBookListEditQc QcForm = new Cwzz_CashBookListEditQc();
             QcForm.ShowDialog();
+            QcForm.Dispose();
             // A null condition means the dialog was cancelled. The previous cashier, period and
             // grid contents are then kept unchanged.
             if (QcForm.QueryCondition != null)
@@ -675,9 +676,8 @@ namespace ZENLEREX.Client.Cwzz
 
         private bool SaveRow(int CurrentRow)
         {
-            // The BillDate cell must be non-null; ToString on an empty cell throws before any
-            // validation runs.
-            string BillDate = this.gridInputAddRow[CurrentRow, "BillDate"].ToString();
+            // An empty BillDate cell gives an empty date, which the server's check refuses.
+            string BillDate = Convert.ToString(this.gridInputAddRow[CurrentRow, "BillDate"]);
             // The server checks the bill date against the chosen year, period and cashier before
             // any amount check.
             if (!this.ValiDate(this.iKjYear, this.iPeriod, BillDate, this.sCashierCode))

@@ -244,8 +244,10 @@ public class JournalTests : IDisposable
     {
         this.Open("001", "张三");
         this.Click("编辑");
-        this.Type(4, "BillDate", "2026-11-30");
         this.Type(4, "FMoneyDR", "100");
+        this.AnswerMessage();
+        this.Grid.Row = 5;
+        this.Type(4, "BillDate", "2026-11-30");
         this.AnswerMessage();
         this.Grid.Row = 5;
         this.Type(4, "BillDate", "2026-12-15");
@@ -255,7 +257,7 @@ public class JournalTests : IDisposable
         this.Type(4, "FMoneyDR", "0");
         this.AnswerMessage();
         this.Grid.Row = 5;
-        Assert.Equal(new[] { "日期2026-11-30不在2026年12期内！", "第(4)行借贷方不能同时没有数据！", "第(4)行借贷方不能同时没有数据！" }, this.messages);
+        Assert.Equal(new[] { "日期不在2026年12期内！", "日期2026-11-30不在2026年12期内！", "第(4)行借贷方不能同时没有数据！", "第(4)行借贷方不能同时没有数据！" }, this.messages);
         Assert.Equal(4, this.Grid.Row);
         Assert.Null(this.Grid[4, "CashBookID"]);
     }
