@@ -569,9 +569,8 @@ namespace ZENLEREX.Client.Cwzz
                             break;
                     }
                 }
-                // KjYearPeriod must be a four-digit year, one separator character, then a
-                // two-digit period; characters 0-3 and 5-6 are parsed. A shorter or non-numeric
-                // value throws here.
+                // KjYearPeriod is a four-digit year, one separator character, then a two-digit
+                // period; characters 0-3 and 5-6 are parsed. The query dialog refuses other forms.
                 this.iKjYear = int.Parse(this.sKjYearPeriod.Substring(0, 4));
                 this.iPeriod = int.Parse(this.sKjYearPeriod.Substring(5, 2));
                 this.RefreshObject();

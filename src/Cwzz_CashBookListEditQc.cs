@@ -3,6 +3,7 @@ namespace ZENLEREX.Client.Cwzz
     using System;
     using System.ComponentModel;
     using System.Drawing;
+    using System.Text.RegularExpressions;
     using System.Windows.Forms;
     using ZENLEREX.Win.Frm;
     using ZENLEREX.Win.Common;
@@ -49,8 +50,14 @@ namespace ZENLEREX.Client.Cwzz
         private void OkButton_Click(object sender, EventArgs e)
         {
             // The dialog closes only when the query condition string is built; on false it stays
-            // open so the user can correct the inputs.
-            if (base.CreateQueryConditionString())
+            // open so the user can correct the inputs. The journal form reads the year from
+            // characters 0-3 of 会计期间 and the period from characters 5-6.
+            string KjYearPeriod = CommonFunction.FindControl(this, "KjYearPeriod").Text.Trim();
+            if ((KjYearPeriod != "") && !Regex.IsMatch(KjYearPeriod, "^[0-9]{4}.[0-9]{2}$"))
+            {
+                MessageWindow.Show("会计期间格式不正确，应如2026-12！", StaticVariable.MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+            else if (base.CreateQueryConditionString())
             {
                 base.Close();
             }

@@ -186,6 +186,10 @@ public class JournalTests : IDisposable
             CommonFunction.FindControl(qc, "KjYearPeriod").Text = "";
             ((Button)CommonFunction.FindControl(qc, "OkButton")).PerformClick();
             Pump(() => this.messages.Count == 1);
+            this.AnswerMessage();
+            CommonFunction.FindControl(qc, "KjYearPeriod").Text = "2026-1";
+            ((Button)CommonFunction.FindControl(qc, "OkButton")).PerformClick();
+            Pump(() => this.messages.Count == 2);
             Assert.True(qc.Visible);
             ((Button)CommonFunction.FindControl(qc, "DefaultButton")).PerformClick();
             Assert.Equal(new[] { "", "2026-12" }, new[] { this.Text(qc, "CashierCode"), this.Text(qc, "KjYearPeriod") });
@@ -194,7 +198,7 @@ public class JournalTests : IDisposable
         });
         this.Click("查询");
         Assert.True(checkedDialog);
-        Assert.Equal(new[] { "会计期间不能为空！" }, this.messages);
+        Assert.Equal(new[] { "会计期间不能为空！", "会计期间格式不正确，应如2026-12！" }, this.messages);
         // Closing the dialog keeps the form as it was, too.
         Answer<Cwzz_CashBookListEditQc>(qc => qc.Close());
         this.Click("查询");
