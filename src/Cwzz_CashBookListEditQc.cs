@@ -40,7 +40,7 @@ namespace ZENLEREX.Client.Cwzz
             this.DefaultButton.Name = "DefaultButton";
             this.DefaultButton.Click += new System.EventHandler(this.DefaultButton_Click);
             this.AutoScaleBaseSize = new System.Drawing.Size(6, 14);
-            base.ClientSize = new Size(0x15a, 0xe5);
+            base.ClientSize = new Size(346, 229);
             base.InputControlsStylesCode = "Cwzz_CashBookListEditQc";
             base.Name = "Cwzz_CashBookListEditQc";
             base.StateExplain = false;
