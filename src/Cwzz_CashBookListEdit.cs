@@ -171,8 +171,7 @@ namespace ZENLEREX.Client.Cwzz
                     }
                     else
                     {
-                        DialogResult result = MessageWindow.Show("请确认是否删除当前记录！", StaticVariable.MessageBoxTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-                        if (result != DialogResult.No)
+                        if (MessageWindow.Show("请确认是否删除当前记录！", StaticVariable.MessageBoxTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.No)
                         {
                             if (this.gridInputAddRow[this.gridInputAddRow.Row, this.OperationColumnID] == null)
                             {
@@ -249,16 +248,15 @@ namespace ZENLEREX.Client.Cwzz
 
         private void gridInputAddRow_CellEditChange(object sender, GridInput.RowChangeEventArgs e)
         {
-            int CurrentRow = e.Row;
             // A line holds either a debit or a credit. Entering a non-empty debit clears the
             // credit, and entering a credit clears the debit.
-            if (((e.ColumnName == "FMoneyDR") && (this.gridInputAddRow[CurrentRow, "FMoneyDR"] != null)) && (this.gridInputAddRow[CurrentRow, "FMoneyDR"].ToString() != ""))
+            if (((e.ColumnName == "FMoneyDR") && (this.gridInputAddRow[e.Row, "FMoneyDR"] != null)) && (this.gridInputAddRow[e.Row, "FMoneyDR"].ToString() != ""))
             {
-                this.gridInputAddRow[CurrentRow, "FMoneyCR"] = null;
+                this.gridInputAddRow[e.Row, "FMoneyCR"] = null;
             }
-            if (((e.ColumnName == "FMoneyCR") && (this.gridInputAddRow[CurrentRow, "FMoneyCR"] != null)) && (this.gridInputAddRow[CurrentRow, "FMoneyCR"].ToString() != ""))
+            if (((e.ColumnName == "FMoneyCR") && (this.gridInputAddRow[e.Row, "FMoneyCR"] != null)) && (this.gridInputAddRow[e.Row, "FMoneyCR"].ToString() != ""))
             {
-                this.gridInputAddRow[CurrentRow, "FMoneyDR"] = null;
+                this.gridInputAddRow[e.Row, "FMoneyDR"] = null;
             }
         }
 
@@ -515,8 +513,7 @@ namespace ZENLEREX.Client.Cwzz
 
         private void PrintButtonOperation()
         {
-            Control NewControl = CommonFunction.FindControl(this, "gridInputAddRow");
-            base.PrintOperation(this.InputControlsStylesCode, NewControl);
+            base.PrintOperation(this.InputControlsStylesCode, CommonFunction.FindControl(this, "gridInputAddRow"));
         }
 
         private void PrintSetButtonOperation()
@@ -526,8 +523,7 @@ namespace ZENLEREX.Client.Cwzz
 
         private void PrintViewButtonOperation()
         {
-            Control NewControl = CommonFunction.FindControl(this, "gridInputAddRow");
-            base.PrintViewOperation(this.InputControlsStylesCode, NewControl);
+            base.PrintViewOperation(this.InputControlsStylesCode, CommonFunction.FindControl(this, "gridInputAddRow"));
         }
 
         private void QueryButtonOperation()
@@ -593,8 +589,7 @@ namespace ZENLEREX.Client.Cwzz
         /// </summary>
         public void QueryOperation()
         {
-            AccessDataSet ads = new AccessDataSet();
-            DataSet dstin = ads.CreatInDataSet(this.ServerQueryOperationObjectCode);
+            DataSet dstin = new AccessDataSet().CreatInDataSet(this.ServerQueryOperationObjectCode);
             DataTable QueryCondition = new DataTable("QueryCondition");
             QueryCondition.Columns.Add("Name");
             QueryCondition.Columns.Add("Value");
@@ -663,8 +658,7 @@ namespace ZENLEREX.Client.Cwzz
         {
             // These casts throw if a control with the given name is missing or has a different
             // type.
-            MyInputText inputtext = (MyInputText) CommonFunction.FindControl(this, "CashierCode");
-            inputtext.TextBoxText = this.sCashierCode;
+            ((MyInputText) CommonFunction.FindControl(this, "CashierCode")).TextBoxText = this.sCashierCode;
             ((HLabel) CommonFunction.FindControl(this, "CashierName")).Text = this.sCashierName;
             ((HLabel) CommonFunction.FindControl(this, "KjYear")).Text = this.iKjYear.ToString();
             ((HLabel) CommonFunction.FindControl(this, "Period")).Text = this.iPeriod.ToString();
