@@ -505,7 +505,7 @@ namespace ZENLEREX.Client.Cwzz
             {
                 MessageWindow.Show("非编辑状态,不能执行插行！", StaticVariable.MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
-            else if (this.gridInputAddRow[this.gridInputAddRow.Row, "CashBookID"] != null)
+            else if (this.gridInputAddRow[this.gridInputAddRow.Row, this.OperationColumnID] != null)
             {
                 this.gridInputAddRow.InsertRow(this.gridInputAddRow.Row);
             }
