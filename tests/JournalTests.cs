@@ -15,7 +15,7 @@ using ZENLEREX.Win.UserControl;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The jobs run through the journal form as Program starts it, on a copy of the server's data file.
+/// Each test runs the journal form as Program starts it, on a copy of the server's data file.
 /// Modal windows are answered from a timer, as a user would answer them.
 /// </summary>
 public class JournalTests : IDisposable
